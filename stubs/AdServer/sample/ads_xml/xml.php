@@ -1,0 +1,1 @@
+com.example.vehiclegame###http://ads.example/ads_xml/banner.png
