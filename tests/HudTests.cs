@@ -23,9 +23,14 @@ public class HudTests
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
     }
 
+    static GameObject Named(string name)
+    {
+        return Player.objects.Find(o => o.name == name);
+    }
+
     static bool Shown(string name)
     {
-        return Player.objects.Find(o => o.name == name).activeSelf;
+        return Named(name).activeSelf;
     }
 
     [Theory]
@@ -41,7 +46,7 @@ public class HudTests
         Assert.Equal(0, GameConstant.finishType);
         foreach (string button in "reset moregame garebase cameraBtn playBtn pauseBtn tryAgain nextBtn mainMenu img close sndOn sndOff".Split(' '))
         {
-            Assert.NotNull(Player.objects.Find(o => o.name == button).GetComponent<UIEventListener>().onClick);
+            Assert.NotNull(Named(button).GetComponent<UIEventListener>().onClick);
         }
         Assert.Equal(on == 1, ui.music.GetComponent<AudioSource>().enabled);
         Assert.Equal(on == 1, ui.engineSnd.GetComponent<AudioSource>().enabled);
