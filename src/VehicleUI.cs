@@ -332,6 +332,10 @@ public class VehicleUI : MonoBehaviour
                 AudioListener.volume = 1;
 			PlayerPrefs.SetInt("snd",1);
 			engineSnd.GetComponent<AudioSource>().enabled = true;
+			crashSnd.GetComponent<AudioSource>().enabled = true;
+			timeOutSnd.GetComponent<AudioSource>().enabled = true;
+			levelUpSnd.GetComponent<AudioSource>().enabled = true;
+			gameFinishSnd.GetComponent<AudioSource>().enabled = true;
                 break;
         }
     }
@@ -354,7 +358,7 @@ public class VehicleUI : MonoBehaviour
             GameConstant.wl1 = false;
             GameConstant.wl2 = false;
             GameConstant.wl3 = false;
-            GameConstant.wl3 = false;
+            GameConstant.wl4 = false;
             // This must run before levelNo is incremented below, or the rating is stored against
             // the next level and timed with that level's base time.
             postStarData(baseTime);
@@ -555,6 +559,7 @@ public class VehicleUI : MonoBehaviour
         else
         {
             Debug.Log("WWW Error: " + www.error);
+            img.SetActive(false);
         }
     }
 
@@ -565,7 +570,7 @@ public class VehicleUI : MonoBehaviour
 
         // If the image fails to load, the banner is hidden so the "img" button cannot open a store
         // page with an empty package.
-        if (imageURLWWW.texture != null)
+        if (imageURLWWW.error == null)
         {
             img.GetComponent<UITexture>().mainTexture = imageURLWWW.texture;
         }

@@ -313,13 +313,13 @@ namespace UnityEngine
     {
     }
 
-    // An HTTP GET, done by the time the constructor returns.
+    // An HTTP GET, done by the time the constructor returns. As in the engine, texture is never null.
     public class WWW
     {
         static HttpClient client = new HttpClient();
         public string error;
         public string data;
-        public Texture2D texture;
+        public Texture2D texture = new Texture2D();
 
         public WWW(string url)
         {
@@ -327,7 +327,6 @@ namespace UnityEngine
             {
                 HttpResponseMessage response = client.GetAsync(url).Result.EnsureSuccessStatusCode();
                 data = response.Content.ReadAsStringAsync().Result;
-                texture = new Texture2D();
             }
             catch (Exception e)
             {

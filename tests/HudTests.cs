@@ -255,6 +255,6 @@ public class HudTests
         ui = Example.Build();
         Example.Command("wait 2");
         Assert.Contains("WWW Error: Response status code does not indicate success: 404", log.ToString());
-        Assert.True(ui.img.activeSelf);
+        Assert.False(ui.img.activeSelf);
     }
 }
