@@ -211,7 +211,7 @@ public class VehicleUI : MonoBehaviour
         // object makes Find return null, and SetActive then throws.
         secondCam = GameObject.Find(currentvehicle.name + "/frontCam");
         secondCam.SetActive(false);
-        vhCtr = currentvehicle.gameObject.GetComponent<VehicleControl>();
+        vhCtr = currentvehicle.GetComponent<VehicleControl>();
         // This is the same formula as baseLvlTime in postStarData. Level 9 gets 120 seconds.
         baseTime = baseTime-((GameConstant.levelNo - 1) * 10);
         // obsArr and levels need at least nine entries, one per level, and levelNo must be
@@ -227,10 +227,10 @@ public class VehicleUI : MonoBehaviour
     
     void OnBtnClick(GameObject obj)
     {
-        Debug.Log(obj.gameObject.name);
+        Debug.Log(obj.name);
         // Buttons are told apart by GameObject name, so renaming a button in the scene silently
         // breaks its case.
-        switch (obj.gameObject.name)
+        switch (obj.name)
         {
             case "reset":
                
@@ -416,7 +416,7 @@ public class VehicleUI : MonoBehaviour
             if (baseTime == 0)
             {
                 engineSnd.GetComponent<AudioSource>().enabled = false;
-                timeOutSnd.GetComponent<AudioSource>().audio.Play();
+                timeOutSnd.GetComponent<AudioSource>().Play();
                 currentvehicle.rigidbody.isKinematic = true;
                 GameConstant.gameFinish = true;
                 GameConstant.finishType = 3;

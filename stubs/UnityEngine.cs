@@ -19,8 +19,6 @@ namespace UnityEngine
             Player.objects.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
-
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
         public void SetActive(bool value)
@@ -68,8 +66,6 @@ namespace UnityEngine
         public GameObject gameObject;
 
         public Transform transform { get { return gameObject.transform; } }
-
-        public AudioSource audio { get { return gameObject.GetComponent<AudioSource>(); } }
     }
 
     public class Behaviour : Component
