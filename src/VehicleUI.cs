@@ -73,15 +73,13 @@ public class VehicleUI : MonoBehaviour
     /// </summary>
     void postStarData(int remTime)
     {
-        string rettStarData = string.Empty;
         // With no saved data there are nine slots, all null. Null concatenates as empty text, so
         // the first save is eight '|' separators around the new rating.
         string[] dt = new string[9];
-        rettStarData = PlayerPrefs.GetString("starData");
+        string rettStarData = PlayerPrefs.GetString("starData");
         if (rettStarData != string.Empty)
         {
-            char[] delimiter = "|".ToCharArray();
-            dt = rettStarData.Split(delimiter);
+            dt = rettStarData.Split('|');
             Debug.Log(dt.Length);
         }
           
@@ -125,10 +123,6 @@ public class VehicleUI : MonoBehaviour
             if (i < dt.Length - 1)
             {
                 lsd += "|";
-            }
-            else
-            {
-                lsd = lsd;
             }
 
         }
@@ -178,8 +172,7 @@ public class VehicleUI : MonoBehaviour
         UIEventListener.Get(resetss).onClick +=OnBtnClick;
 		UIEventListener.Get(img).onClick += OnBtnClick;
 
-        string msg = "http://ads.example/ads_xml/xml.php";
-        WWW www = new WWW(msg);
+        WWW www = new WWW("http://ads.example/ads_xml/xml.php");
 
         StartCoroutine(WaitForRequest(www));
 
@@ -513,10 +506,6 @@ public class VehicleUI : MonoBehaviour
             vhCtr.updateBrake(1);
             brkFingId = -1;
         }
-        else
-        {
-           
-        }
     }
 
     public void OpenthisUrl()
@@ -533,10 +522,9 @@ public class VehicleUI : MonoBehaviour
         {
             Debug.Log("WWW Ok!: " + www.data);
 
-            string oututstr = www.data;
             // The banner response is expected as "package###imageUrl". If there is no "###", url
             // stays null and the image request is given null.
-            string[] result = System.Text.RegularExpressions.Regex.Split(oututstr, "###");
+            string[] result = System.Text.RegularExpressions.Regex.Split(www.data, "###");
 
             for (int i = 0; i < result.Length; i++)
             {
