@@ -61,8 +61,8 @@ public class VehicleUI : MonoBehaviour
     public GameObject topLeftBtn;
     public GameObject[] levels;
 
-    AdmobVNTIS x;
-    AdmobVNTIS_Interstitial y;
+    AdmobVNTIS admobBanner;
+    AdmobVNTIS_Interstitial admobInterstitial;
 
     float angle;
 
@@ -75,12 +75,12 @@ public class VehicleUI : MonoBehaviour
     {
         // With no saved data there are nine slots, all null. Null concatenates as empty text, so
         // the first save is eight '|' separators around the new rating.
-        string[] dt = new string[9];
-        string rettStarData = PlayerPrefs.GetString("starData");
-        if (rettStarData != string.Empty)
+        string[] starSlots = new string[9];
+        string savedStarData = PlayerPrefs.GetString("starData");
+        if (savedStarData != string.Empty)
         {
-            dt = rettStarData.Split('|');
-            Debug.Log(dt.Length);
+            starSlots = savedStarData.Split('|');
+            Debug.Log(starSlots.Length);
         }
           
         // Each level has 10 seconds less than the one before: level 1 gets 200, level 3 gets 180.
@@ -106,28 +106,28 @@ public class VehicleUI : MonoBehaviour
         }
 
        
-        string lsd=string.Empty;
+        string newStarData=string.Empty;
         // The saved string keeps as many slots as it already had. If levelNo - 1 is beyond that
         // count, the new rating is dropped.
-        for (int i = 0; i < dt.Length; i++)
+        for (int i = 0; i < starSlots.Length; i++)
         {
             if (i == GameConstant.levelNo-1)
             {
-                lsd += latestStarData;
+                newStarData += latestStarData;
             }
             else
             {
-                lsd += dt[i];
+                newStarData += starSlots[i];
             }
 
-            if (i < dt.Length - 1)
+            if (i < starSlots.Length - 1)
             {
-                lsd += "|";
+                newStarData += "|";
             }
 
         }
-        Debug.Log("result" + lsd);
-       PlayerPrefs.SetString("starData", lsd);
+        Debug.Log("result" + newStarData);
+       PlayerPrefs.SetString("starData", newStarData);
     }
  
     
@@ -135,9 +135,9 @@ public class VehicleUI : MonoBehaviour
 	{
         if (Application.platform == RuntimePlatform.Android)
         {
-            x = (AdmobVNTIS) GameObject.Find("AdmobVNTISObject").GetComponent("AdmobVNTIS");
+            admobBanner = (AdmobVNTIS) GameObject.Find("AdmobVNTISObject").GetComponent("AdmobVNTIS");
           
-            x.showBanner();
+            admobBanner.showBanner();
         }
          if (PlayerPrefs.GetInt("gameMode") == 1)
         {
